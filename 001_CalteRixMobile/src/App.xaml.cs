@@ -1,0 +1,28 @@
+using CalteRix.Mobile.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CalteRix.Mobile
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class App : Application
+    {
+        public static string Link { get; private set; }
+
+        public App(string uri = "")
+        {
+            InitializeComponent();
+
+            // Static so any page can read it; empty when the app starts without a link.
+            Link = uri;
+            
+            DependencyService.Register<CredentialDataStore>();
+            DependencyService.Register<AuthenticatorDataStore>();
+        }
+
+        protected override void OnStart()
+        {
+            MainPage = new AppShell();
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using CalteRix.Mobile.Services;
+using SimpleOTP.Models;
+using System;
+using System.Linq;
+using Xamarin.CommunityToolkit.ObjectModel;
+using Xamarin.Forms;
+
+namespace CalteRix.Mobile.ViewModels
+{
+    /// <summary>
+    /// Handles QR scans that must be one-time password configurations; any other link type fails
+    /// the cast below.
+    /// </summary>
+    public class OtpScanViewModel : BaseViewModel
+    {
+        public AsyncCommand<ZXing.Result> ScanResultCommand { get; }
+
+        public OtpScanViewModel() : base()
+        {
+            ScanResultCommand = new AsyncCommand<ZXing.Result>(async (result) =>
+            {
+                // IsBusy drops repeated scan frames while one result is still being processed.
+                if (IsBusy || result == null)
+                    return;
+
+                try
+                {
+                    IsBusy = true;
+                    // The secret is parsed here, so the resulting data is expected to be an
+                    // OTPConfiguration.
+                    Services.UriParser.ProcessUri(result.Text, out var data, parseSecret: true);
+                    var config = (OTPConfiguration)data;
+
+                    var dataStore = DependencyService.Get<IDataStore<OTPConfiguration>>();
+                    // Duplicates are matched on issuer and account name only, not on the secret.
+                    var once = (await dataStore.GetItemsAsync()).Any(i => i.IssuerLabel == config.IssuerLabel && i.AccountName == config.AccountName);
+                    if (once)
+                    {
+                        // "once" flips to true when the user declines, which aborts the add.
+                        once = !await Device.InvokeOnMainThreadAsync(async () => await Application.Current.MainPage.DisplayAlert("You've already added this service", "We found another one-time password for this account on your device. Add it anyway?", "Yes", "No"));
+                    }
+
+                    if (once)
+                        return;
+
+                    await dataStore.AddItemAsync(config);
+                    await Device.InvokeOnMainThreadAsync(async () =>
+                    {
+                        // Relative route: goes back one level, then opens the new entry's editor.
+                        await Shell.Current.GoToAsync($"../{nameof(Views.OtpConfigurationView)}?id={config.Id}");
+                    });
+                }
+                catch (Exception e) when(e is UriFormatException || e is ArgumentNullException || e is ArgumentException)
+                {
+                    await Device.InvokeOnMainThreadAsync(() => AppService.Current.SendToast(e.Message));
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
+            });
+        }
+    }
+}
