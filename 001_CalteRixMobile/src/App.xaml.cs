@@ -1,4 +1,7 @@
 using CalteRix.Mobile.Services;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -22,6 +25,8 @@ namespace CalteRix.Mobile
 
         protected override void OnStart()
         {
+            AppCenter.Start(Config.AppCenterSecret, typeof(Analytics), typeof(Crashes));
+            SettingsService.ApplyColorScheme();
             MainPage = new AppShell();
         }
     }

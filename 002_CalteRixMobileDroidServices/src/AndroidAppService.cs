@@ -1,6 +1,6 @@
 using Android.Content.PM;
 using Android.Widget;
-using CalteRix.Mobile.Services.AppService;
+using CalteRix.Mobile.Services;
 using System;
 using System.Text;
 

@@ -1,7 +1,6 @@
 using CalteRix.Mobile.Models;
 using CalteRix.Mobile.Services;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
@@ -111,7 +110,7 @@ namespace CalteRix.Mobile.ViewModels
             if (Id != null)
                 await _store.UpdateItemAsync(Credential);
             else
-                await _store.UpdateItemAsync(Credential);
+                await _store.AddItemAsync(Credential);
 
             // Navigate back
             await Shell.Current.GoToAsync($"../../CredentialView?id={Id}");

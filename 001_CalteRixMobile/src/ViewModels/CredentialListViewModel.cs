@@ -87,6 +87,11 @@ namespace CalteRix.Mobile.ViewModels
             ItemSelectedCommand = new AsyncCommand(ItemSelected);
         }
 
+        public void OnAppearing()
+        {
+            Search(SearchQuery);
+        }
+
         private async Task ItemSelected()
         {
             // The id is copied before clearing the selection. Because SetProperty ignores equal

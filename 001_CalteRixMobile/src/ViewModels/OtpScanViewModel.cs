@@ -26,9 +26,9 @@ namespace CalteRix.Mobile.ViewModels
                 try
                 {
                     IsBusy = true;
-                    // The secret is parsed here, so the resulting data is expected to be an
+                    // Only otpauth links are accepted here, so the resulting data is an
                     // OTPConfiguration.
-                    Services.UriParser.ProcessUri(result.Text, out var data, parseSecret: true);
+                    Services.UriParser.ProcessUri(result.Text, out var data, otpOnly: true);
                     var config = (OTPConfiguration)data;
 
                     var dataStore = DependencyService.Get<IDataStore<OTPConfiguration>>();

@@ -36,7 +36,7 @@ namespace CalteRix.Mobile.ViewModels
             try
             {
                 IsBusy = true;
-                // The secret is not parsed here, unlike the one-time password scan page.
+                // Every link kind is accepted here, unlike the one-time password scan page.
                 var linkType = Services.UriParser.ProcessUri(result.Text, out var data, false);
 
                 switch (linkType)
@@ -46,7 +46,7 @@ namespace CalteRix.Mobile.ViewModels
                         await Shell.Current.GoToAsync(data as string);
                         break;
 
-                    case LinkType.SharedSession:
+                    case LinkType.TargetConfiguration:
                         // Setting the target is the only action for a shared session; no
                         // navigation follows.
                         TransmissionService.Target = (ReceiverInfo)data;

@@ -1,5 +1,4 @@
 using CalteRix.Mobile.ViewModels;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

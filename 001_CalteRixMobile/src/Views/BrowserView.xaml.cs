@@ -30,10 +30,12 @@ namespace CalteRix.Mobile.Views
                 return;
             }
 
+            // The page is the root of a modal NavigationPage, so closing it pops the modal; the
+            // navigation is cancelled before the await, while the WebView still reads it.
             if (uri == Endpoints.BaseUri)
             {
-                await Navigation.PopAsync();
                 e.Cancel = true;
+                await Navigation.PopModalAsync();
             }
             else
             {

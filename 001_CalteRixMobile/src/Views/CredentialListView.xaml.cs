@@ -1,4 +1,5 @@
 using CalteRix.Mobile.Helpers;
+using CalteRix.Mobile.ViewModels;
 
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
@@ -14,6 +15,15 @@ namespace CalteRix.Mobile.Views
             // InitializeComponent also creates the CredentialListViewModel declared as
             // BindingContext in XAML.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Reloads the list each time the page shows, keeping the current search.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (BindingContext as CredentialListViewModel).OnAppearing();
         }
     }
 }

@@ -1,3 +1,4 @@
+using CalteRix.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +11,12 @@ namespace CalteRix.Mobile.Views
         {
             // Also creates the WelcomeViewModel that the XAML sets as BindingContext.
             InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (BindingContext as WelcomeViewModel).OnAppearing();
         }
     }
 }
