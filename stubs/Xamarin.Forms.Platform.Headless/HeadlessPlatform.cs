@@ -1,11 +1,11 @@
 // Stand-in for the Xamarin.Forms Android platform (no Android here): what its renderers do for the
 // app's pages, without drawing them. Platform services for Device, system resources, the
 // application started with its main page enabled, alerts and action sheets printed and answered
-// from a queue the host fills (cancelled when it is empty), and after every Shell navigation the
-// shown page created and sent Appearing, the page it covers Disappearing.
+// from a queue the host fills (cancelled when it is empty), and the page of the shown ShellContent
+// created after every Shell navigation; the main page is sent Appearing, and Shell passes that on.
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Threading;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Headless
@@ -13,8 +13,8 @@ namespace Xamarin.Forms.Platform.Headless
     public static class HeadlessPlatform
     {
         private static readonly object _subscriber = new object();
+        private static readonly PlatformServices _services = new PlatformServices();
         private static bool _initialized;
-        private static Page _shownPage;
 
         /// <summary>
         /// What the user answers to the next alerts and action sheets, by button text.
@@ -27,7 +27,7 @@ namespace Xamarin.Forms.Platform.Headless
                 return;
 
             _initialized = true;
-            Device.PlatformServices = new PlatformServices();
+            Device.PlatformServices = _services;
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
 
@@ -49,8 +49,8 @@ namespace Xamarin.Forms.Platform.Headless
         /// </summary>
         public static void LoadApplication(Application application)
         {
+            _services.MainThread = Thread.CurrentThread;
             Application.Current = application;
-            _shownPage = null;
             application.SendStart();
 
             var mainPage = application.MainPage;
@@ -58,14 +58,23 @@ namespace Xamarin.Forms.Platform.Headless
 
             if (mainPage is Shell shell)
             {
-                shell.Navigated += (_, __) => ShowCurrentPage(shell);
-                ShowCurrentPage(shell);
+                shell.PropertyChanged += (_, e) =>
+                {
+                    if (e.PropertyName == nameof(Shell.CurrentState))
+                        CreateShownContent(shell);
+                };
+                CreateShownContent(shell);
             }
-            else
-            {
-                Show(mainPage);
-            }
+
+            mainPage.SendAppearing();
+            RunPending();
         }
+
+        /// <summary>
+        /// Runs what was posted to the main thread; the host calls it from that thread, as the
+        /// looper would run it between events.
+        /// </summary>
+        public static void RunPending() => _services.RunPending();
 
         private static string NextAnswer(string prompt)
         {
@@ -74,30 +83,14 @@ namespace Xamarin.Forms.Platform.Headless
             return answer;
         }
 
-        private static void ShowCurrentPage(Shell shell)
+        /// <summary>
+        /// The renderers create the page of the ShellContent being shown; Shell then sends it
+        /// Appearing.
+        /// </summary>
+        private static void CreateShownContent(Shell shell)
         {
-            if (shell != Application.Current?.MainPage)
-                return;
-
             if (shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content)
                 content.GetOrCreateContent();
-
-            Show(shell.Navigation.ModalStack.LastOrDefault() ?? shell.CurrentPage);
-        }
-
-        private static void Show(Page page)
-        {
-            if (page == _shownPage)
-                return;
-
-            _shownPage?.SendDisappearing();
-            _shownPage = page;
-
-            if (page is null)
-                return;
-
-            page.IsPlatformEnabled = true;
-            page.SendAppearing();
         }
     }
 }

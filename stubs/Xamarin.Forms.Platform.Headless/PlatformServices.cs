@@ -1,6 +1,8 @@
 // Part of the headless stand-in for the Xamarin.Forms Android platform: the services Device asks
-// the platform for. The calling thread is the main thread.
+// the platform for. The main thread is the host's; work posted to it waits until the host runs
+// what is pending, as a looper does.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -15,14 +17,26 @@ namespace Xamarin.Forms.Platform.Headless
     internal class PlatformServices : IPlatformServices
     {
         private static readonly HttpClient _client = new HttpClient();
+        private readonly ConcurrentQueue<Action> _pending = new ConcurrentQueue<Action>();
 
-        public bool IsInvokeRequired => false;
+        internal Thread MainThread { get; set; }
+
+        public bool IsInvokeRequired => Thread.CurrentThread != MainThread;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
         public string RuntimePlatform => Device.Android;
 
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => _pending.Enqueue(action);
+
+        /// <summary>
+        /// Runs the posted work, and the work that it posts, on the calling thread.
+        /// </summary>
+        internal void RunPending()
+        {
+            while (_pending.TryDequeue(out var action))
+                action();
+        }
 
         public Ticker CreateTicker() => new TimerTicker();
 

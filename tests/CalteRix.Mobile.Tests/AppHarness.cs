@@ -36,12 +36,20 @@ namespace CalteRix.Mobile.Tests
         {
             get
             {
+                HeadlessPlatform.RunPending();
                 lock (_output)
                     return _output.ToString();
             }
         }
 
-        public static string Location => Shell.Current.CurrentState.Location.ToString();
+        public static string Location
+        {
+            get
+            {
+                HeadlessPlatform.RunPending();
+                return Shell.Current.CurrentState.Location.ToString();
+            }
+        }
 
         public static Page CurrentPage => Shell.Current.Navigation.ModalStack.LastOrDefault() ?? Shell.Current.CurrentPage;
 
@@ -105,11 +113,13 @@ namespace CalteRix.Mobile.Tests
         public static void WaitUntil(Func<bool> condition, int seconds = 10)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
+            HeadlessPlatform.RunPending();
             while (!condition())
             {
                 if (DateTime.UtcNow > end)
                     throw new TimeoutException($"Still at {Location}; output:\n{Output}");
                 Thread.Sleep(20);
+                HeadlessPlatform.RunPending();
             }
         }
 

@@ -101,12 +101,13 @@ namespace CalteRix.Mobile.ViewModels
                 {
                     AppService.Current.SendToast("Something went wrong. We couldn't find this entry");
                 });
-                // return to the previous screen
-                await Shell.Current.GoToAsync("..");
+                // return to the previous screen once the navigation that opened this one is done;
+                // the id arrives before the page is pushed
+                Device.BeginInvokeOnMainThread(async () => await Shell.Current.GoToAsync(".."));
             }
 
-            // When no item is found, this line still runs after navigating back, so Credential
-            // becomes null and ShowLogin false.
+            // When no item is found, this line still runs, so Credential becomes null and
+            // ShowLogin false.
             Credential = item!;
         }
 
