@@ -76,7 +76,8 @@ namespace CalteRix.Endpoint
         }
 
         /// <summary>
-        /// A self-signed certificate for localhost, made once and trusted for the current user.
+        /// A certificate for localhost from a self-signed authority that is trusted for the
+        /// current user; both are made once.
         /// </summary>
         private static X509Certificate2 TrustedCertificate()
         {
@@ -84,22 +85,28 @@ namespace CalteRix.Endpoint
             if (File.Exists(path))
                 return X509CertificateLoader.LoadPkcs12FromFile(path, null);
 
-            using var rsa = RSA.Create(2048);
-            var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var authorityKey = RSA.Create(2048);
+            var authorityRequest = new CertificateRequest("CN=CalteRix endpoint stand-in", authorityKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            authorityRequest.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            authorityRequest.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
+            using var authority = authorityRequest.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(5));
+
+            using var key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             var names = new SubjectAlternativeNameBuilder();
             names.AddDnsName("localhost");
             request.CertificateExtensions.Add(names.Build());
             request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-            using var created = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(5));
+            using var certificate = request.Create(authority, DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(2), RandomNumberGenerator.GetBytes(8));
 
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
-                store.Add(X509CertificateLoader.LoadCertificate(created.RawData));
+                store.Add(X509CertificateLoader.LoadCertificate(authority.RawData));
             }
 
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, created.Export(X509ContentType.Pfx));
+            File.WriteAllBytes(path, certificate.CopyWithPrivateKey(key).Export(X509ContentType.Pfx));
             return X509CertificateLoader.LoadPkcs12FromFile(path, null);
         }
     }

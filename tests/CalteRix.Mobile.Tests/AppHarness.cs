@@ -36,7 +36,7 @@ namespace CalteRix.Mobile.Tests
         {
             get
             {
-                HeadlessPlatform.RunPending();
+                RunPending();
                 lock (_output)
                     return _output.ToString();
             }
@@ -46,7 +46,7 @@ namespace CalteRix.Mobile.Tests
         {
             get
             {
-                HeadlessPlatform.RunPending();
+                RunPending();
                 return Shell.Current.CurrentState.Location.ToString();
             }
         }
@@ -77,6 +77,7 @@ namespace CalteRix.Mobile.Tests
         /// </summary>
         public static App Start(string link = "", bool privacyAccepted = true)
         {
+            SynchronizationContext.SetSynchronizationContext(null);
             SettingsService.PrivacyPolicyAccepted = privacyAccepted;
             return MobileHost.Start(link);
         }
@@ -96,7 +97,21 @@ namespace CalteRix.Mobile.Tests
         /// <summary>
         /// Shows the text as a QR code to the scanner on the current page.
         /// </summary>
-        public static void Scan(string text) => Find<ZXingScannerView>(CurrentPage).Single().RaiseScanResult(text);
+        public static void Scan(string text)
+        {
+            RunPending();
+            Find<ZXingScannerView>(CurrentPage).Single().RaiseScanResult(text);
+        }
+
+        /// <summary>
+        /// Runs the app's posted work; the test thread is the app's main thread, and like the
+        /// example it has no synchronization context, so the app's async work is not the test's.
+        /// </summary>
+        private static void RunPending()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            HeadlessPlatform.RunPending();
+        }
 
         public static IEnumerable<T> Find<T>(Element element)
         {
@@ -113,13 +128,13 @@ namespace CalteRix.Mobile.Tests
         public static void WaitUntil(Func<bool> condition, int seconds = 10)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
-            HeadlessPlatform.RunPending();
+            RunPending();
             while (!condition())
             {
                 if (DateTime.UtcNow > end)
                     throw new TimeoutException($"Still at {Location}; output:\n{Output}");
                 Thread.Sleep(20);
-                HeadlessPlatform.RunPending();
+                RunPending();
             }
         }
 
