@@ -176,6 +176,7 @@ namespace CalteRix.Mobile.Tests
             settings.ExportPasswordsCommand.Execute(null);
             var exported = Regex.Match(Output, "Toast: Passwords were saved into file '(.+)'").Groups[1].Value;
             Assert.StartsWith("name,url,username,password", File.ReadAllText(exported));
+            Assert.StartsWith(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download"), exported);
 
             SecureStorage.RemoveAll();
             FilePicker.PickedFile = exported;
