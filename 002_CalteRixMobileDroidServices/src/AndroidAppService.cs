@@ -1,8 +1,6 @@
 using Android.Content.PM;
 using Android.Widget;
 using CalteRix.Mobile.Services;
-using System;
-using System.Text;
 
 namespace CalteRix.Mobile.Droid.Services
 {

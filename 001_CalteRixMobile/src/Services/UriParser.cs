@@ -4,7 +4,6 @@ using System.Web;
 using CalteRix.Mobile.Enums;
 using CalteRix.Mobile.Models;
 using SimpleOTP.Models;
-using Xamarin.Forms;
 
 namespace CalteRix.Mobile.Services
 {

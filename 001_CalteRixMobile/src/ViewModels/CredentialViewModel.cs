@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using System.Threading.Tasks;
 using CalteRix.Mobile.Models;
 using CalteRix.Mobile.Services;

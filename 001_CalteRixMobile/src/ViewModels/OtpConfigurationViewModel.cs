@@ -1,6 +1,5 @@
 using CalteRix.Mobile.Services;
 using SimpleOTP.Models;
-using System;
 using System.IO;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;

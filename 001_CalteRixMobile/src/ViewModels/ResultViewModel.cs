@@ -1,4 +1,3 @@
-using System;
 using SimpleOTP;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using CalteRix.Mobile.Models;
 using CalteRix.Mobile.Services;
 using CalteRix.Mobile.Views;
 using SimpleOTP.Models;
-using System;
 using System.Linq;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;

@@ -1,7 +1,4 @@
-using CalteRix.Mobile.Helpers;
 using CalteRix.Mobile.ViewModels;
-
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,5 @@
-using System.CodeDom.Compiler;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Xaml.Diagnostics;
-using CalteRix.Mobile.ViewModels;
 
 namespace CalteRix.Mobile.Views
 {

@@ -1,7 +1,5 @@
-using CalteRix.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZXing.Mobile;
 
 namespace CalteRix.Mobile.Views
 {

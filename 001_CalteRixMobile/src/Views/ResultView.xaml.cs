@@ -1,5 +1,3 @@
-using CalteRix.Mobile.Helpers;
-using CalteRix.Mobile.Helpers.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,5 @@
-using CalteRix.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZXing.Net.Mobile.Forms;
 
 namespace CalteRix.Mobile.Views
 {
