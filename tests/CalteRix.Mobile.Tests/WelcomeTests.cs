@@ -3,7 +3,6 @@ using CalteRix.Mobile.Services;
 using CalteRix.Mobile.ViewModels;
 using Plugin.CurrentActivity;
 using Plugin.Fingerprint;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 using static CalteRix.Mobile.Tests.AppHarness;
@@ -40,7 +39,7 @@ namespace CalteRix.Mobile.Tests
             WaitUntil(() => Location == "//ScanView");
 
             SettingsService.StartupPage = StartupPage.Authenticator;
-            MobileHostRestart();
+            Start();
             WaitUntil(() => Location == "//AuthenticatorView");
         }
 
@@ -93,7 +92,5 @@ namespace CalteRix.Mobile.Tests
             WaitUntil(() => Location.StartsWith("//AuthenticatorView/OtpConfigurationView"));
             Assert.Equal("alice@example.com", ViewModel<OtpConfigurationViewModel>().Configuration.AccountName);
         }
-
-        private static void MobileHostRestart() => Start();
     }
 }
