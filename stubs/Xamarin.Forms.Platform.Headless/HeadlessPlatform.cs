@@ -85,11 +85,11 @@ namespace Xamarin.Forms.Platform.Headless
 
         /// <summary>
         /// The renderers create the page of the ShellContent being shown; Shell then sends it
-        /// Appearing.
+        /// Appearing. A shell that is no longer the main page is not on screen.
         /// </summary>
         private static void CreateShownContent(Shell shell)
         {
-            if (shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content)
+            if (shell == Application.Current.MainPage && shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content)
                 content.GetOrCreateContent();
         }
     }
