@@ -42,7 +42,5 @@ namespace Xamarin.CommunityToolkit.ObjectModel
         public AsyncCommand(Func<Task> execute) : base(_ => execute())
         {
         }
-
-        public Task ExecuteAsync() => ExecuteAsync(null);
     }
 }
