@@ -89,6 +89,15 @@ namespace CalteRix.Mobile.Tests
         }
 
         [Fact]
+        public void UnknownEntryGoesBack()
+        {
+            List().Navigate.Execute("OtpConfigurationView?id=missing");
+
+            WaitUntil(() => Location == "//AuthenticatorView");
+            Assert.Contains("Toast: Something went wrong. We couldn't find this entry", Output);
+        }
+
+        [Fact]
         public void ManualEntryChecksFieldsAndSavesUpperCaseSecret()
         {
             List().Navigate.Execute("OtpScanView");

@@ -33,6 +33,10 @@ namespace CalteRix.Mobile.Tests
             editor.Credential.Login = login;
             editor.Credential.Password = password;
             editor.SaveCommand.Execute(null);
+            WaitUntil(() => Location == "//CredentialListView/CredentialView");
+            var details = ViewModel<CredentialViewModel>();
+            WaitUntil(() => details.Credential?.Name == name);
+            details.GoBack.Execute(null);
             WaitUntil(() => Location == "//CredentialListView");
         }
 

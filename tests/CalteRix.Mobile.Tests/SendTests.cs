@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using CalteRix.Endpoint;
 using CalteRix.Mobile.Enums;
 using CalteRix.Mobile.Models;
@@ -71,6 +73,25 @@ namespace CalteRix.Mobile.Tests
             Assert.Equal("alice", result.Generator.Configuration.AccountName);
             result.CopyCodeCommand.Execute(null);
             Assert.Contains("Toast: Code copied to the clipboard", Output);
+        }
+
+        [Fact]
+        public void UnreachableEndpointGoesBackAndClearsThePair()
+        {
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            SettingsService.DefaultEndpointHost = "localhost:" + ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            Scan(_endpoint.ReceiverLink("example.com"));
+            WaitUntil(() => Location == "//CredentialListView");
+
+            ViewModel<CredentialListViewModel>().SendCommand.Execute(_credential);
+
+            WaitUntil(() => Output.Contains("Toast: Something went wrong. We couldn't send the data"));
+            WaitUntil(() => Location == "//CredentialListView");
+            Assert.Contains("Crashes: HttpRequestException", Output);
+            Assert.Null(TransmissionService.Target);
+            Assert.Null(TransmissionService.Credential);
         }
 
         [Theory]

@@ -73,8 +73,7 @@ namespace CalteRix.Mobile.Services
 
          
         /// <summary>
-        /// Async void, so exceptions escape to the synchronization context rather than to the
-        /// setter that called it.
+        /// Async void, so a failed send is handled here rather than by the setter that called it.
         /// </summary>
         private static async void SendData()
         {
@@ -145,15 +144,26 @@ namespace CalteRix.Mobile.Services
                     await DependencyService.Get<IDataStore<CredentialModel>>().UpdateItemAsync(Credential);
                 }
                 catch {}
-            
-                // Clearing through the setters is safe because null returns early, so no new
-                // DataRequested or send is raised.
-                Credential = null;
-                Target = null;
+            }
+            catch (Exception ex)
+            {
+                // The send failed before any answer came (no network, server unreachable): the
+                // error is tracked and the user is taken back from the processing page.
+                AnalyticsService.TrackError(ex);
+                await Device.InvokeOnMainThreadAsync(async () =>
+                {
+                    AppService.Current.SendToast("Something went wrong. We couldn't send the data");
+                    await Shell.Current.GoToAsync("..");
+                });
             }
             finally
             {
                 client?.Dispose();
+
+                // Clearing through the setters is safe because null returns early, so no new
+                // DataRequested or send is raised.
+                Credential = null;
+                Target = null;
             }
         }
 

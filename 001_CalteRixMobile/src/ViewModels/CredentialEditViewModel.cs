@@ -112,8 +112,9 @@ namespace CalteRix.Mobile.ViewModels
             else
                 await _store.AddItemAsync(Credential);
 
-            // Navigate back
-            await Shell.Current.GoToAsync($"../../CredentialView?id={Id}");
+            // Navigate back: an edit replaces the details page it came from, and a new entry,
+            // added from the list, opens its own details by its new id
+            await Shell.Current.GoToAsync(Id != null ? $"../../CredentialView?id={Id}" : $"../CredentialView?id={Credential.Id}");
         }
     }
 }

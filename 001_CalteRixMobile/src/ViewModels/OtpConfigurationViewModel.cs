@@ -112,7 +112,20 @@ namespace CalteRix.Mobile.ViewModels
         /// </summary>
         async void LoadData()
         {
-            Configuration = await _store.GetItemAsync(Id);
+            var item = await _store.GetItemAsync(Id);
+            if (item is null)
+            {
+                // the entry is gone: say so and return to the previous screen once the page is
+                // pushed, leaving nothing to save or share
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    AppService.Current.SendToast("Something went wrong. We couldn't find this entry");
+                    await Shell.Current.GoToAsync("..");
+                });
+                return;
+            }
+
+            Configuration = item;
             // The QR image is built from Uri, so it must be created after Configuration is
             // assigned.
             QrCodeSource = ImageSource.FromStream(GetQrCode);

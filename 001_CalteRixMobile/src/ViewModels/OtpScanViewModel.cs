@@ -8,8 +8,8 @@ using Xamarin.Forms;
 namespace CalteRix.Mobile.ViewModels
 {
     /// <summary>
-    /// Handles QR scans that must be one-time password configurations; any other link type fails
-    /// the cast below.
+    /// Handles QR scans that must be one-time password configurations; the parser refuses any
+    /// other link type before the cast below.
     /// </summary>
     public class OtpScanViewModel : BaseViewModel
     {
