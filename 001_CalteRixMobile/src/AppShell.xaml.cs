@@ -51,9 +51,9 @@ namespace CalteRix.Mobile
         {
             if (targetType == typeof(CredentialModel))
             {
-                string target = string.IsNullOrEmpty(TransmissionService.Target.Target) ? string.Empty : "?target=" + TransmissionService.Target.Target;
+                string target = string.IsNullOrEmpty(TransmissionService.Target.Target) ? string.Empty : "?target=" + Uri.EscapeDataString(TransmissionService.Target.Target);
                 // The "///" prefix makes the route absolute: it switches to the tab and drops any
-                // pushed pages. The target query is added only when a target is set.
+                // pushed pages. The target query is added, escaped, only when a target is set.
                 await GoToAsync($"///{nameof(CredentialListView)}{target}");
             }
             else

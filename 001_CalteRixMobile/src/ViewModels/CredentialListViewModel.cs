@@ -103,9 +103,9 @@ namespace CalteRix.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Async void: each call reloads from the store and replaces the whole list. Matching is
-        /// case-insensitive on trimmed text, so " Mail " becomes "mail" and matches "Gmail"; an
-        /// empty query matches everything.
+        /// Async void: each call reloads from the store and replaces the whole list, unless the
+        /// query changed meanwhile. Matching is case-insensitive on trimmed text, so " Mail "
+        /// becomes "mail" and matches "Gmail"; an empty query matches everything.
         /// </summary>
         private async void Search(string query)
         {
@@ -117,6 +117,9 @@ namespace CalteRix.Mobile.ViewModels
                     || (i.TargetResource?.ToLowerInvariant().Contains(query) ?? false)
                     || (i.Login?.ToLowerInvariant().Contains(query) ?? false)
             );
+            // A search that finishes after a newer query was typed leaves the list to that one.
+            if (query != (SearchQuery ?? string.Empty).Trim().ToLowerInvariant())
+                return;
             Credentials.Clear();
             Credentials.AddRange(SortMode switch
             {
