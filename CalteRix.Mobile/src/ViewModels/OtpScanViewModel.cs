@@ -33,14 +33,14 @@ namespace CalteRix.Mobile.ViewModels
 
                     var dataStore = DependencyService.Get<IDataStore<OTPConfiguration>>();
                     // Duplicates are matched on issuer and account name only, not on the secret.
-                    var once = (await dataStore.GetItemsAsync()).Any(i => i.IssuerLabel == config.IssuerLabel && i.AccountName == config.AccountName);
-                    if (once)
+                    var duplicate = (await dataStore.GetItemsAsync()).Any(i => i.IssuerLabel == config.IssuerLabel && i.AccountName == config.AccountName);
+                    if (duplicate)
                     {
-                        // "once" flips to true when the user declines, which aborts the add.
-                        once = !await Device.InvokeOnMainThreadAsync(async () => await Application.Current.MainPage.DisplayAlert("You've already added this service", "We found another one-time password for this account on your device. Add it anyway?", "Yes", "No"));
+                        // A duplicate the user declines stays one, which aborts the add.
+                        duplicate = !await Device.InvokeOnMainThreadAsync(async () => await Application.Current.MainPage.DisplayAlert("You've already added this service", "We found another one-time password for this account on your device. Add it anyway?", "Yes", "No"));
                     }
 
-                    if (once)
+                    if (duplicate)
                         return;
 
                     await dataStore.AddItemAsync(config);

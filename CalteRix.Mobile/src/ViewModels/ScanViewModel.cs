@@ -10,8 +10,8 @@ using Xamarin.Forms;
 namespace CalteRix.Mobile.ViewModels
 {
     /// <summary>
-    /// Handles all scannable link types: in-app navigation, shared sessions and one-time password
-    /// entries.
+    /// Handles all scannable link types: in-app navigation, receivers to send to and one-time
+    /// password entries.
     /// </summary>
     public class ScanViewModel : BaseViewModel
     {
@@ -46,7 +46,7 @@ namespace CalteRix.Mobile.ViewModels
                         break;
 
                     case LinkType.TargetConfiguration:
-                        // Setting the target is the only action for a shared session; no
+                        // Setting the target is the only action for a receiver link; no
                         // navigation follows.
                         TransmissionService.Target = (ReceiverInfo)data;
                         break;
@@ -56,14 +56,14 @@ namespace CalteRix.Mobile.ViewModels
 
                         var dataStore = DependencyService.Get<IDataStore<OTPConfiguration>>();
                         // Duplicates are matched on issuer and account name only.
-                        var once = (await dataStore.GetItemsAsync()).Any(i => i.IssuerLabel == config.IssuerLabel && i.AccountName == config.AccountName);
-                        if (once)
+                        var duplicate = (await dataStore.GetItemsAsync()).Any(i => i.IssuerLabel == config.IssuerLabel && i.AccountName == config.AccountName);
+                        if (duplicate)
                         {
-                            // "once" becomes true when the user declines, cancelling the add.
-                            once = !await Device.InvokeOnMainThreadAsync(async() => await Application.Current.MainPage.DisplayAlert("You've already added this service", "We found another one-time password with for this account on your device. Add it anyway?", "Yes", "No"));
+                            // A duplicate the user declines stays one, cancelling the add.
+                            duplicate = !await Device.InvokeOnMainThreadAsync(async() => await Application.Current.MainPage.DisplayAlert("You've already added this service", "We found another one-time password with for this account on your device. Add it anyway?", "Yes", "No"));
                         }
 
-                        if (once)
+                        if (duplicate)
                             return;
 
                         await dataStore.AddItemAsync(config);
