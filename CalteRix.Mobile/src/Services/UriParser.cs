@@ -64,14 +64,12 @@ namespace CalteRix.Mobile.Services
                 targetResource = query["target"][(splitterIdx + 1)..];
             }
 
-            var dataSet = new ReceiverInfo
+            model = new ReceiverInfo
             {
                 ConnectionId = uri.LocalPath[1..],
                 EncryptionKey = query["key"],
                 Target = targetResource
             };
-            
-            model = dataSet;
             
             return LinkType.TargetConfiguration;
         }

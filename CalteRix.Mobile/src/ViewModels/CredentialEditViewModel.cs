@@ -76,7 +76,6 @@ namespace CalteRix.Mobile.ViewModels
             DomainHintCommand = new(async () =>
             {
                 await Application.Current.MainPage.DisplayAlert("Target domain", "Specifying the URL for target website will help you filter results when scanning a QR code", "OK");
-                return;
             });
         }
 

@@ -106,7 +106,7 @@ namespace CalteRix.Mobile.ViewModels
 
             // When no item is found, this line still runs, so Credential becomes null and
             // ShowLogin false.
-            Credential = item!;
+            Credential = item;
         }
 
         private async Task CopyToClipboard(string propertyName)

@@ -162,7 +162,7 @@ namespace CalteRix.Mobile.ViewModels
                     return;
 
                 // The int is cast straight to StartupPage without a range check.
-                SettingsService.StartupPage = (Enums.StartupPage)(value);
+                SettingsService.StartupPage = (Enums.StartupPage)value;
                 SetProperty(ref _startPage, value);
             }
         }
