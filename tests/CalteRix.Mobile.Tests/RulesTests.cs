@@ -13,7 +13,7 @@ using static CalteRix.Mobile.Tests.AppHarness;
 namespace CalteRix.Mobile.Tests
 {
     /// <summary>
-    /// Rules the jobs rest on: link parsing, the list's orders and the pages' converters.
+    /// Rules the app rests on: link parsing, the list's orders and the pages' converters.
     /// </summary>
     public class RulesTests
     {
